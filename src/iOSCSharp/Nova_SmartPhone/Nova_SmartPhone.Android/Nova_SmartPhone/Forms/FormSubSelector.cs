@@ -1,0 +1,133 @@
+using System;
+using System.Collections.Generic;
+
+using Android.App;
+using Android.Content.PM;
+using Android.OS;
+using Android.Views;
+using Android.Widget;
+
+namespace NovaSmartPhone.Android
+{
+    [Activity(Label = "Nova SmartPhone", ScreenOrientation = ScreenOrientation.Portrait, NoHistory = true)]
+    public class FormSubSelector : NovaActivity
+    {
+        CustomListAdapter listAdapter;
+        ListView ListView1;
+        
+        public static NucleoNovaSmartPhone.Selector CurrentSelector;
+
+        protected override void OnCreate(Bundle bundle)
+        {
+            Window.SetFlags(WindowManagerFlags.Fullscreen, WindowManagerFlags.Fullscreen);
+            base.OnCreate(bundle);
+            SetContentView(Resource.Layout.FormSelector);
+            AddReciclar();
+
+            var Layout = FindViewById(Resource.Id.Container) as RelativeLayout;
+            RedimensionLayout(Layout);
+
+            this.ListView1 = FindViewById(Resource.Id.ListView1) as ListView;
+            this.ListView1.ItemClick += new EventHandler<global::Android.Widget.AdapterView.ItemClickEventArgs>(this.listView_ItemClick);
+
+            //Si se accede a mas de un mismo selector con mediodechatel seleccionado da un error de NullPointerException.
+            //Lo he solucionado volviendo a generar el selector siempre que se accede a el.
+            Comun.ShowWait();
+            CurrentSelector = new NucleoNovaSmartPhone.Selector(FormMain.CurrentNucleoNova);
+            //No Generamos las excepciones para que queden manejadas con un "sin conexion"
+            CurrentSelector.GeneraExcepcion = false;
+            CurrentSelector.Id = new Guid(this.Intent.Extras.GetString("Id"));
+            CurrentSelector.TipoSelector = (NucleoNovaSmartPhone.TipoSelector)Intent.Extras.GetInt("TipoSelector");
+            if (!CurrentSelector.DatosCargados_Asignado)
+            {
+                CurrentSelector.DatosCargados += DatosCargados;
+            }
+            CurrentSelector.CargaDatos();
+
+            (FindViewById(Resource.Id.Label1) as TextView).Text = CurrentSelector.Titulo;
+            (FindViewById(Resource.Id.label2) as TextView).Text = CurrentSelector.TituloSeleccion;
+        }
+
+        void DatosCargados(object sender, EventArgs e)
+        {
+            RunOnUiThread(() => { this.UiThreadDatosCargados(); });
+        }
+
+        void UiThreadDatosCargados()
+        {
+            Comun.ShowWaitClose();
+            if (this.TratamientoExcepcionComunicaciones(CurrentSelector))
+            {
+                this.listAdapter = new CustomListAdapter(this);
+                this.ListView1.Adapter = this.listAdapter;
+            }
+        }
+
+        void listView_ItemClick(object sender, AdapterView.ItemClickEventArgs e)
+        {
+            var listAdapter = this.listAdapter.GetItemAtPosition(e.Position);
+
+            LanzadorSelector(CurrentSelector, listAdapter.Id, SubLanzador: true);
+        }
+
+        public class CustomListAdapter : BaseAdapter
+        {
+            public List<NucleoNovaSmartPhone.ItemSeleccion> items;
+            private Activity context;
+
+            public CustomListAdapter(Activity context)
+            {
+                this.context = context;
+                this.items = FormSubSelector.CurrentSelector.SeleccionItems;
+            }
+
+            public override int Count
+            {
+                get { return items.Count; }
+            }
+
+            public override Java.Lang.Object GetItem(int position)
+            {
+                return position;
+            }
+
+            public override long GetItemId(int position)
+            {
+                return position;
+            }
+
+            public override View GetView(int position, View convertView, ViewGroup parent)
+            {
+                var item = items[position];
+
+                var view = (LinearLayout)context.LayoutInflater.Inflate(Resource.Layout.ItemSubSelector, parent, false);
+
+                var lblText = view.FindViewById(Resource.Id.label1) as TextView;
+                var lblNumPreguntas = view.FindViewById(Resource.Id.label2) as TextView;
+                var ImagenAprobado = view.FindViewById(Resource.Id.Aprobado) as ImageView;
+
+                lblText.Text = item.Nombre;
+                lblNumPreguntas.Text = item.Descripcion;
+
+                if (item.Veces > 0)
+                {
+                    if (item.Aprobado)
+                    {
+                        ImagenAprobado.SetBackgroundResource(Resource.Drawable.BotonPeqAprobado);
+                    }
+                    else
+                    {
+                        ImagenAprobado.SetBackgroundResource(Resource.Drawable.BotonPeqErrores);
+                    }
+                }
+
+                return view;
+            }
+
+            public NucleoNovaSmartPhone.ItemSeleccion GetItemAtPosition(int position)
+            {
+                return items[position];
+            }
+        }
+    }
+}
