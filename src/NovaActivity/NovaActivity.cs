@@ -384,7 +384,7 @@ namespace NovaSmartPhone.Android
             }
         }
 
-        public void LanzadorSelector(Selector CurrentSelector, Guid Id, bool esSubSelector)
+        public void LanzadorSelector(Selector CurrentSelector, Guid Id, bool SubLanzador = false)
         {
 
             if (CurrentSelector.TipoSelector == TipoSelector.PrimerNivel)
@@ -395,7 +395,7 @@ namespace NovaSmartPhone.Android
                 StartActivity(form);
                 return;
             }
-            else if (CurrentSelector.TieneSubSelector && !esSubSelector)
+            else if (CurrentSelector.TieneSubSelector && !SubLanzador)
             {
                 var form = new Intent(this, typeof(FormSubSelector));
                 form.PutExtra("TipoSelector", (int)CurrentSelector.ProximoTipoSelector);

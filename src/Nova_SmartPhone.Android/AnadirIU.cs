@@ -13,7 +13,7 @@ namespace NovaSmartPhone.Android
         public static ImageView Imagen(Pregunta mPregunta, int Posicion)
         {
             ImagenWeb IW = new ImagenWeb(NovaActivity.CurrentActivity, mPregunta.UrlImagen, mPregunta.FotoData);
-            IW.Id = Resource.Id.LayoutEnunciado_Imagen;
+            IW.Id = Resource.Id.imagePregunta;
             LinearLayout.LayoutParams lp = new LinearLayout.LayoutParams(FormMain.CurrentNucleoNova.ValorTamanoImagen * 4 / 3, FormMain.CurrentNucleoNova.ValorTamanoImagen);
             lp.Gravity = GravityFlags.CenterHorizontal;
             IW.LayoutParameters = lp;

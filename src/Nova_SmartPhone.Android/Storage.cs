@@ -63,12 +63,12 @@ namespace NovaSmartPhone.Android
         public Stream WriteStream(string Fichero)
         {
             DeleteFile(Fichero);
-            return new IsolatedStorageFileStream(Fichero, FileMode.Create);
+            return new IsolatedStorageFileStream(Fichero, FileMode.Create, IsolatedStorageFile.GetUserStoreForApplication());
         }
 
         public Stream ReadStream(string Fichero)
         {
-            return new IsolatedStorageFileStream(Fichero, FileMode.Open);
+            return new IsolatedStorageFileStream(Fichero, FileMode.Open, IsolatedStorageFile.GetUserStoreForApplication());
         }
 
         public bool FileExists(string Fichero)

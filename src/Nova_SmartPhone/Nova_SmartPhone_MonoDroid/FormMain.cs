@@ -9,6 +9,7 @@ using Android.Widget;
 using Android.OS;
 using System.Threading;
 using NovaSmartPhone.Android.Controls;
+using NucleoNovaSmartPhone;
 
 namespace NovaSmartPhone.Android
 {
@@ -372,6 +373,7 @@ namespace NovaSmartPhone.Android
 				else
 				{	//Recarga Nova Pruebas
 					ShowWaitPendiente = true;
+					PrimeraCarga = NucleoNovaSmartPhone.NucleoNova.NucleoStorage.Read("LoginAutoescuela", "") != "";
 					CurrentNucleoNova.CargaDatos();
 				}
 			}
@@ -553,6 +555,8 @@ namespace NovaSmartPhone.Android
 							CurrentNucleoNova.AddTextoLicencia = "<b>Autoescuela :</b> " + CurrentNucleoNova.Autoescuela;
 							RunOnUiThread(() => Comun.ShowToast("Conectado con la autoescuela :\n" + CurrentNucleoNova.Autoescuela + "\nYa compartes las estadísticas con las demás aplicaciones Nova, tanto en el aula como en web."));
 						}
+						else
+							RunOnUiThread(() => StartActivityForResult(new Intent(this, typeof(FormLogin)), Resource.Layout.FormPregunta));
 						if (mLogin.Warning != string.Empty)
 						{
 							if (!mLogin.Warning.StartsWith("$"))
