@@ -71,6 +71,10 @@ namespace NovaSmartPhone.Android
 			
 			public const int boton_examen = 2130837515;
 			
+			public const int BotonPeqAprobado = 2130837558;
+			
+			public const int BotonPeqErrores = 2130837559;
+			
 			public const int btn_azul = 2130837516;
 			
 			public const int btn_buena = 2130837517;
@@ -119,6 +123,10 @@ namespace NovaSmartPhone.Android
 			
 			public const int Icon = 2130837539;
 			
+			public const int icon = 2130837560;
+			
+			public const int ImgSelectorIdioma = 2130837561;
+			
 			public const int nova_smartphone = 2130837540;
 			
 			public const int nova_smartphone_2 = 2130837541;
@@ -127,9 +135,25 @@ namespace NovaSmartPhone.Android
 			
 			public const int nova_smartphone_pa = 2130837543;
 			
+			public const int on = 2130837562;
+			
+			public const int onoff = 2130837563;
+			
 			public const int panoramabackground = 2130837544;
 			
 			public const int pantalla_clave_inicio = 2130837545;
+			
+			public const int pregunta_con = 2130837564;
+			
+			public const int pregunta_sin = 2130837565;
+			
+			public const int PreguntaCbuenSel = 2130837566;
+			
+			public const int PreguntaCmalSel = 2130837567;
+			
+			public const int PreguntaCmedioSel = 2130837568;
+			
+			public const int PreguntaNormalFondo = 2130837569;
 			
 			public const int rectangle_azul = 2130837546;
 			
@@ -142,6 +166,16 @@ namespace NovaSmartPhone.Android
 			public const int red_light = 2130837550;
 			
 			public const int share = 2130837551;
+			
+			public const int smoothbutton = 2130837570;
+			
+			public const int smoothbutton_no_se = 2130837571;
+			
+			public const int smoothbutton_ok = 2130837572;
+			
+			public const int smoothbutton_se = 2130837573;
+			
+			public const int smoothbutton_se_select = 2130837574;
 			
 			public const int splashscreenimage = 2130837552;
 			
@@ -169,6 +203,8 @@ namespace NovaSmartPhone.Android
 		{
 			
 			public const int Acertadas = 2131165279;
+			
+			public const int Aprobado = 2131165313;
 			
 			public const int AyuAleatorias = 2131165228;
 			
@@ -244,6 +280,8 @@ namespace NovaSmartPhone.Android
 			
 			public const int Button03 = 2131165304;
 			
+			public const int Container = 2131165314;
+			
 			public const int EditTextAE = 2131165202;
 			
 			public const int EditTextPassword = 2131165206;
@@ -258,6 +296,12 @@ namespace NovaSmartPhone.Android
 			
 			public const int FrameLayout1 = 2131165212;
 			
+			public const int FuenteTextoG = 2131165315;
+			
+			public const int FuenteTextoM = 2131165316;
+			
+			public const int FuenteTextoP = 2131165317;
+			
 			public const int ImageCompartir = 2131165241;
 			
 			public const int ImageView02 = 2131165245;
@@ -266,9 +310,15 @@ namespace NovaSmartPhone.Android
 			
 			public const int ImgOnOff = 2131165223;
 			
+			public const int Label1 = 2131165318;
+			
+			public const int Label2 = 2131165319;
+			
 			public const int LayClave = 2131165200;
 			
 			public const int LayPrincipal = 2131165199;
+			
+			public const int LayoutBotones = 2131165320;
 			
 			public const int LayoutLeyenda = 2131165285;
 			
@@ -290,6 +340,8 @@ namespace NovaSmartPhone.Android
 			
 			public const int LinearLayout_adview = 2131165186;
 			
+			public const int ListView1 = 2131165321;
+			
 			public const int MainLayout = 2131165211;
 			
 			public const int NoContestadas = 2131165283;
@@ -303,6 +355,8 @@ namespace NovaSmartPhone.Android
 			public const int RelativeLayout_adview = 2131165184;
 			
 			public const int Resultado = 2131165278;
+			
+			public const int SCAyuda = 2131165322;
 			
 			public const int ScrollPreguntas = 2131165286;
 			
@@ -322,6 +376,12 @@ namespace NovaSmartPhone.Android
 			
 			public const int TamLetra3 = 2131165269;
 			
+			public const int TamanoImageG = 2131165323;
+			
+			public const int TamanoImageM = 2131165324;
+			
+			public const int TamanoImageP = 2131165325;
+			
 			public const int TextOnOff = 2131165224;
 			
 			public const int TextView01 = 2131165303;
@@ -329,6 +389,12 @@ namespace NovaSmartPhone.Android
 			public const int TextView02 = 2131165301;
 			
 			public const int TextView03 = 2131165305;
+			
+			public const int TextView04 = 2131165326;
+			
+			public const int TextView05 = 2131165327;
+			
+			public const int TextView06 = 2131165328;
 			
 			public const int TextViewAE = 2131165201;
 			
@@ -354,6 +420,40 @@ namespace NovaSmartPhone.Android
 			
 			public const int TituloMenu = 2131165276;
 			
+			public const int ayuComprar = 2131165329;
+			
+			public const int ayuPrueba = 2131165330;
+			
+			public const int btlCompartir = 2131165331;
+			
+			public const int btlEstadistica = 2131165332;
+			
+			public const int btlFacebook = 2131165333;
+			
+			public const int btlOnOff = 2131165334;
+			
+			public const int btlTwitter = 2131165335;
+			
+			public const int btnAutoescuela = 2131165336;
+			
+			public const int btnComprar = 2131165337;
+			
+			public const int btnFinalizar = 2131165338;
+			
+			public const int btnIndependiente = 2131165339;
+			
+			public const int btnPrueba = 2131165340;
+			
+			public const int btnRepasar = 2131165341;
+			
+			public const int buttonHelpTestAyuda = 2131165342;
+			
+			public const int buttonHelpTestExamen = 2131165343;
+			
+			public const int buttonTestAyuda = 2131165344;
+			
+			public const int buttonTestExamen = 2131165345;
+			
 			public const int horizontalScroll = 2131165293;
 			
 			public const int horizontalScrollViewFondo = 2131165213;
@@ -366,13 +466,31 @@ namespace NovaSmartPhone.Android
 			
 			public const int imageItemPrueba = 2131165198;
 			
+			public const int imageOnOff = 2131165346;
+			
+			public const int imagePanoramico = 2131165347;
+			
 			public const int imagePregunta = 2131165298;
+			
+			public const int imagePrueba = 2131165348;
+			
+			public const int imageView1 = 2131165349;
 			
 			public const int imageView4 = 2131165247;
 			
 			public const int imagenFondo = 2131165185;
 			
+			public const int label1 = 2131165350;
+			
+			public const int label2 = 2131165351;
+			
 			public const int layoutBotones = 2131165288;
+			
+			public const int layout_Ayudas = 2131165352;
+			
+			public const int layout_Main = 2131165353;
+			
+			public const int licencia = 2131165354;
 			
 			public const int linearLayout2 = 2131165262;
 			
@@ -394,15 +512,27 @@ namespace NovaSmartPhone.Android
 			
 			public const int listView1 = 2131165291;
 			
+			public const int listViewSelectorEspecificoPrimerNivelComprarPrueba = 2131165355;
+			
+			public const int ll = 2131165356;
+			
 			public const int nErrores = 2131165235;
 			
 			public const int nova_smartphone_pa = 2131165216;
+			
+			public const int panorama = 2131165357;
 			
 			public const int panoramabackground = 2131165214;
 			
 			public const int progressDescarga = 2131165259;
 			
+			public const int rlMain = 2131165358;
+			
 			public const int scrollView1 = 2131165296;
+			
+			public const int svImagen = 2131165359;
+			
+			public const int svTitulo = 2131165360;
 			
 			public const int tableRow1 = 2131165273;
 			
@@ -414,17 +544,47 @@ namespace NovaSmartPhone.Android
 			
 			public const int textItemPrueba = 2131165308;
 			
+			public const int textOnOff = 2131165361;
+			
+			public const int textTituloFormBotonesSelector = 2131165362;
+			
+			public const int textTituloFormComprarPrueba = 2131165363;
+			
 			public const int textView1 = 2131165299;
 			
 			public const int textViewAyuda = 2131165190;
 			
+			public const int textViewLibro = 2131165364;
+			
+			public const int textViewNombre = 2131165365;
+			
+			public const int textViewPagina = 2131165366;
+			
 			public const int textViewPassword = 2131165205;
+			
+			public const int textViewResultado = 2131165367;
 			
 			public const int textViewTitulo = 2131165193;
 			
 			public const int textViewTitulo2 = 2131165187;
 			
+			public const int textoDescarga = 2131165368;
+			
+			public const int textoDescargando = 2131165369;
+			
+			public const int tituloMenu = 2131165370;
+			
 			public const int toast_layout_root = 2131165310;
+			
+			public const int txtAutoescuela = 2131165371;
+			
+			public const int txtDescripcionAutoescuela = 2131165372;
+			
+			public const int txtPassword = 2131165373;
+			
+			public const int txtPassword2 = 2131165374;
+			
+			public const int txtUsuario = 2131165375;
 			
 			static Id()
 			{
@@ -443,11 +603,15 @@ namespace NovaSmartPhone.Android
 			
 			public const int FormBotonesSelector = 2130903041;
 			
+			public const int FormComprarPrueba = 2130903053;
+			
 			public const int FormLogin = 2130903042;
 			
 			public const int FormLoginCambiarContra = 2130903043;
 			
 			public const int FormMain = 2130903044;
+			
+			public const int FormPregunta = 2130903054;
 			
 			public const int FormResumen = 2130903045;
 			
@@ -463,7 +627,23 @@ namespace NovaSmartPhone.Android
 			
 			public const int ItemSubSelector = 2130903051;
 			
+			public const int Login = 2130903055;
+			
+			public const int LoginCambiarContra = 2130903056;
+			
 			public const int NovaToast = 2130903052;
+			
+			public const int SelectorList = 2130903057;
+			
+			public const int formcomprarprueba = 2130903058;
+			
+			public const int formmain = 2130903059;
+			
+			public const int formseleccionprueba = 2130903060;
+			
+			public const int listadoitem1 = 2130903061;
+			
+			public const int toast_layout = 2130903062;
 			
 			static Layout()
 			{
