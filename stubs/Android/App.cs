@@ -191,9 +191,9 @@ public class Dialog : Java.Lang.Object
 
     public bool IsShowing { get; private set; }
 
-    public void SetCancelable(bool flag)
-    {
-    }
+    internal bool Cancelable = true;
+
+    public void SetCancelable(bool flag) => Cancelable = flag;
 
     public void SetCanceledOnTouchOutside(bool cancel)
     {

@@ -141,8 +141,16 @@ public static class Plataforma
 
     public static void Atras() => EnUi(() =>
     {
+        var d = Leer(() => dialogos.LastOrDefault());
         var a = Actual;
-        if (a != null && !a.OnKeyDown(Keycode.Back, new KeyEvent(KeyEventActions.Down, Keycode.Back)))
+        if (d != null)
+        {
+            if (d.Cancelable)
+            {
+                d.Cancel();
+            }
+        }
+        else if (a != null && !a.OnKeyDown(Keycode.Back, new KeyEvent(KeyEventActions.Down, Keycode.Back)))
         {
             a.Finish();
         }
