@@ -1,4 +1,4 @@
-// Ejemplo NovaTelefono: el teléfono que maneja Nova SmartPhone con órdenes leídas de la entrada, una por línea.
+// Ejemplo: el teléfono que maneja Nova SmartPhone con órdenes leídas de la entrada, una por línea.
 using System;
 
 namespace NovaTelefono
@@ -9,9 +9,8 @@ namespace NovaTelefono
         {
             if (args.Length > 0 && !args[0].Contains("://"))
             {
-                Console.WriteLine("Uso: NovaTelefono [nova://CODIGO | novasn://LICENCIA]  (servidor: variable NOVA_URL_SERVER,"
-                    + " p. ej. http://127.0.0.1:8085/WSNovaSmartPhone)\nÓrdenes: tocar <id|texto|Tipo#n>, escribir [<id>] <texto>,"
-                    + " fila [<lista>] <n desde 0>, boton <texto>, deslizar <id> <dx>, atras, esperar, pantalla, salir");
+                Console.WriteLine("Uso: NovaTelefono [nova://CODIGO] (servidor en NOVA_URL_SERVER, p. ej. http://127.0.0.1:8085/WSNovaSmartPhone)\n"
+                    + "Órdenes: tocar <id|texto|Tipo#n>, escribir [<id>] <texto>, fila [<lista>] <n desde 0>, boton <texto>, deslizar <id> <dx>, atras, esperar, pantalla, salir");
                 return;
             }
             Telefono telefono = new Telefono();
@@ -31,7 +30,7 @@ namespace NovaTelefono
                     Ejecutar(telefono, p[0], p.Length > 1 ? p[1] : "");
                     Console.WriteLine(telefono.Pantalla());
                 }
-                catch (Exception ex) when (ex is ArgumentException || ex is FormatException || ex is IndexOutOfRangeException)
+                catch (Exception ex)
                 {
                     Console.WriteLine("Error: " + ex.Message);
                 }
@@ -53,7 +52,7 @@ namespace NovaTelefono
                 case "atras": telefono.Atras(); break;
                 case "esperar": telefono.Esperar(); break;
                 case "pantalla": break;
-                default: throw new ArgumentException("orden desconocida '" + orden + "' (tocar, escribir, fila, boton, deslizar, atras, esperar, pantalla, salir)");
+                default: throw new ArgumentException("orden desconocida '" + orden + "'; ver --ayuda");
             }
         }
     }

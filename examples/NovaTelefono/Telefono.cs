@@ -1,4 +1,4 @@
-// Teléfono de prueba: arranca Nova SmartPhone en el Android de prueba, la maneja por nombres de id y describe su pantalla.
+// Teléfono de prueba: arranca Nova SmartPhone en el Android de prueba, la maneja por ids y describe la pantalla.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -6,6 +6,7 @@ using System.Reflection;
 using System.Text;
 using Android.App;
 using Android.Content;
+using Android.Graphics;
 using Android.Graphics.Drawables;
 using Android.Views;
 using Android.Webkit;
@@ -34,8 +35,7 @@ namespace NovaTelefono
 
         public void Esperar()
         {
-            Plataforma.Esperar();
-            if (Plataforma.Progreso != null && Plataforma.EsperarA(() => Plataforma.Progreso == null, 5000))
+            if (Plataforma.Esperar() && Plataforma.Progreso != null && Plataforma.EsperarA(() => Plataforma.Progreso == null, 5000))
             {
                 Plataforma.Esperar();
             }
@@ -52,14 +52,14 @@ namespace NovaTelefono
         public void Escribir(string nombre, string texto)
         {
             EditText campo = (nombre == null ? EnUi(() => Visibles(Plataforma.Dialogo?.Vista).OfType<EditText>().FirstOrDefault()) : Requerir(nombre) as EditText)
-                ?? throw new ArgumentException("No hay campo de texto " + (nombre ?? "en el diálogo"));
+                ?? throw new ArgumentException("No hay campo " + nombre);
             Accion(() => campo.Text = texto);
         }
 
         public void Fila(string lista, int n)
         {
-            ListView l = (lista != null ? Requerir(lista) : EnUi(() => Raices().SelectMany(Visibles).OfType<ListView>().ToList() is var ls && ls.Count == 1 ? ls[0] : null)) as ListView
-                ?? throw new ArgumentException(lista == null ? "No hay una única lista en pantalla" : lista + " no es una lista");
+            ListView l = (lista != null ? Requerir(lista) : Tocable(EnUi(() => Todas().OfType<ListView>().ToList() is var ls && ls.Count == 1 ? ls[0] : null))) as ListView
+                ?? throw new ArgumentException("No hay lista " + lista);
             View fila = EnUi(() => n >= 0 && n < l.ChildCount ? l.GetChildAt(n) : null) ?? throw new ArgumentException("No hay fila " + n);
             Accion(() => l.PerformItemClick(fila, n, n));
         }
@@ -86,22 +86,16 @@ namespace NovaTelefono
             StringBuilder s = new StringBuilder();
             if (Plataforma.Terminada || Plataforma.Actual == null)
             {
-                s.AppendLine("(aplicación cerrada)" + (Plataforma.UltimaExcepcion == null ? "" : " excepción: " + Plataforma.UltimaExcepcion.Message));
+                s.AppendLine("(aplicación cerrada)" + (Plataforma.UltimaExcepcion is Exception e ? " excepción: " + e.Message : ""));
             }
             else
             {
                 Plataforma.EnUi(() => Describir(s));
             }
             Toast t = Plataforma.UltimoToast;
-            if (t != null && t != ToastPrevio)
-            {
-                s.AppendLine("toast: " + string.Join(" ", Visibles(t.View).OfType<TextView>().Select(v => v.Text)));
-            }
             Intent i = Plataforma.Enviados.LastOrDefault();
-            if (i != null && i != IntentPrevio)
-            {
-                s.AppendLine("enviado: " + Describir(i));
-            }
+            s.Append(t != null && t != ToastPrevio ? "toast: " + string.Join(" ", Visibles(t.View).OfType<TextView>().Select(v => v.Text)) + "\n" : "");
+            s.Append(i != null && i != IntentPrevio ? "enviado: " + Describir(i) : "");
             return s.ToString().TrimEnd();
         }
 
@@ -122,9 +116,11 @@ namespace NovaTelefono
             Esperar();
         }
 
-        private View Requerir(string nombre) => Vista(nombre) ?? throw new ArgumentException("No hay '" + nombre + "' en pantalla");
+        private View Requerir(string nombre) => Tocable(Vista(nombre) ?? throw new ArgumentException("No hay '" + nombre + "' en pantalla"));
 
-        private static IEnumerable<View> Raices() => new[] { Plataforma.Dialogo?.Vista, Plataforma.Actual?.Window.DecorView }.Where(v => v != null);
+        private static IEnumerable<View> Todas() => Visibles(Plataforma.Dialogo?.Vista).Concat(Visibles(Plataforma.Actual?.Window.DecorView));
+
+        private static View Tocable(View v) => Plataforma.Dialogo is AlertDialog d && !EnUi(() => Visibles(d.Vista).Contains(v)) ? throw new ArgumentException("Hay un diálogo delante") : v;
 
         private static IEnumerable<View> Visibles(View v)
         {
@@ -138,7 +134,7 @@ namespace NovaTelefono
 
         private static View Buscar(string nombre)
         {
-            List<View> vistas = Raices().SelectMany(Visibles).ToList();
+            List<View> vistas = Todas().ToList();
             int id = IdDe(nombre);
             string[] partes = nombre.Split('#');
             int n = partes.Length > 1 && int.TryParse(partes[1], out int k) ? k : 1;
@@ -193,7 +189,7 @@ namespace NovaTelefono
                 Dibujos.TryGetValue(v.BackgroundResourceId, out string f) ? "fondo=" + f : null,
                 i != null && Dibujos.TryGetValue(i.ImageResourceId, out string m) ? "imagen=" + m
                     : (i?.Drawable as BitmapDrawable)?.Bitmap?.Datos is byte[] d ? "foto=" + d.Length + "B" : null,
-                c == 0xFF888888 ? "gris" : c == 0xFFFF0000 ? "rojo" : c == 0xFF00FF00 ? "verde" : c != 0 && c >> 24 < 255 ? "tenue" : null,
+                c == (uint)Color.Gray.ToArgb() ? "gris" : c == (uint)Color.Red.ToArgb() ? "rojo" : c == (uint)Color.Green.ToArgb() ? "verde" : c != 0 && c >> 24 < 255 ? "tenue" : null,
                 v is WebView w ? "url=" + w.Url : null
             };
             string texto = string.Join(" ", p.Where(x => x != null));

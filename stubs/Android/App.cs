@@ -45,7 +45,7 @@ public sealed class IntentFilterAttribute : Attribute
 
 public class Activity : Context
 {
-    internal int Generacion = Plataforma.Generacion, Codigo = -1, Estado;
+    internal int Generacion = Plataforma.Generacion, Codigo = -1, Estado, Lanzando;
     internal Activity Llamante;
     internal volatile bool Terminando;
     internal Result CodigoResultado;

@@ -56,9 +56,11 @@ public static class Plataforma
 
     public static IReadOnlyList<Activity> Pila => Leer(() => pila.ToArray());
 
-    public static AlertDialog Dialogo => Leer(() => dialogos.OfType<AlertDialog>().LastOrDefault(d => !(d is ProgressDialog)));
+    public static AlertDialog Dialogo => Leer(() => Delante().OfType<AlertDialog>().LastOrDefault(d => !(d is ProgressDialog)));
 
-    public static ProgressDialog Progreso => Leer(() => dialogos.OfType<ProgressDialog>().LastOrDefault());
+    public static ProgressDialog Progreso => Leer(() => Delante().OfType<ProgressDialog>().LastOrDefault());
+
+    static IEnumerable<Dialog> Delante() => dialogos.Where(d => d.Contexto == pila.LastOrDefault() || !(d.Contexto is Activity));
 
     public static Toast UltimoToast => Leer(() => toast);
 
@@ -141,7 +143,7 @@ public static class Plataforma
 
     public static void Atras() => EnUi(() =>
     {
-        var d = Leer(() => dialogos.LastOrDefault());
+        var d = Leer(() => Delante().LastOrDefault());
         var a = Actual;
         if (d != null)
         {
@@ -273,7 +275,12 @@ public static class Plataforma
         }
         else
         {
-            Publicar(() => Iniciar(i, desde, codigo), desde.Generacion);
+            Interlocked.Increment(ref desde.Lanzando);
+            Publicar(() =>
+            {
+                Interlocked.Decrement(ref desde.Lanzando);
+                Iniciar(i, desde, codigo);
+            }, desde.Generacion);
         }
     }
 
@@ -326,7 +333,7 @@ public static class Plataforma
         {
             a.Llamante.Pendientes.Add((a.Codigo, a.CodigoResultado, a.DatosResultado));
         }
-        if (arriba)
+        if (arriba && Volatile.Read(ref a.Lanzando) == 0)
         {
             Actual?.Reanudar();
         }

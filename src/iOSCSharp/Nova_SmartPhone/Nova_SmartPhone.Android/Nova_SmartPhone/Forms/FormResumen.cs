@@ -233,7 +233,7 @@ namespace NovaSmartPhone.Android
 
             if (mPregunta.Respondio > 0)
             {
-                if (FormTest.CurrentTest.ModoTest == NucleoNovaSmartPhone.ModoTest.Repaso)
+                if (FormTest.CurrentTest.ModoTest != NucleoNovaSmartPhone.ModoTest.Repaso)
                 {
                     Color = Resource.Drawable.PreguntaCmedioSel;
                 }
