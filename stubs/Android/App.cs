@@ -47,7 +47,7 @@ public class Activity : Context
 {
     internal int Generacion = Plataforma.Generacion, Codigo = -1, Estado, Lanzando;
     internal Activity Llamante;
-    internal volatile bool Terminando;
+    internal volatile bool Terminando, FueraDeUi;
     internal Result CodigoResultado;
     internal Intent DatosResultado;
     internal readonly List<(int, Result, Intent)> Pendientes = new List<(int, Result, Intent)>();
@@ -124,6 +124,7 @@ public class Activity : Context
         if (!Terminando)
         {
             Terminando = true;
+            FueraDeUi = !Plataforma.EnHiloUi;
             Plataforma.Publicar(() => Plataforma.Finalizar(this), Generacion);
         }
     }

@@ -333,7 +333,11 @@ public static class Plataforma
         {
             a.Llamante.Pendientes.Add((a.Codigo, a.CodigoResultado, a.DatosResultado));
         }
-        if (arriba && Volatile.Read(ref a.Lanzando) == 0)
+        if (arriba && a.FueraDeUi)
+        {
+            Despues(100, () => Publicar(() => (Actual is Activity x && x.Estado != 1 ? x : null)?.Reanudar(), a.Generacion));
+        }
+        else if (arriba && Volatile.Read(ref a.Lanzando) == 0)
         {
             Actual?.Reanudar();
         }
@@ -355,7 +359,13 @@ public static class Plataforma
 
     internal static void Tostar(Toast t) => Con(() => toast = t);
 
-    internal static void Programar(long cuando, Intent i) => Con(() =>
+    internal static void Programar(long cuando, Intent i) => Despues(cuando - SystemClock.ElapsedRealtime(), () =>
+    {
+        Terminada = false;
+        Publicar(() => Iniciar(i, null, -1), Generacion);
+    });
+
+    static void Despues(long ms, Action a) => Con(() =>
     {
         Timer t = null;
         t = new Timer(_ => Con(() =>
@@ -363,12 +373,11 @@ public static class Plataforma
             if (alarmas.Remove(t))
             {
                 t.Dispose();
-                Terminada = false;
-                Publicar(() => Iniciar(i, null, -1), Generacion);
+                a();
             }
         }));
         alarmas.Add(t);
-        t.Change(Math.Max(0, cuando - SystemClock.ElapsedRealtime()), Timeout.Infinite);
+        t.Change(Math.Max(0, ms), Timeout.Infinite);
     });
 
     internal static Dictionary<string, bool> Paquetes() => Leer(() => new Dictionary<string, bool>(paquetes));
