@@ -35,9 +35,9 @@ namespace NovaTelefono
 
         public void Esperar()
         {
-            if (Plataforma.Esperar() && Plataforma.Progreso != null && Plataforma.EsperarA(() => Plataforma.Progreso == null, 5000))
+            if (Plataforma.Esperar(500) && Plataforma.Progreso != null && Plataforma.EsperarA(() => Plataforma.Progreso == null, 5000))
             {
-                Plataforma.Esperar();
+                Plataforma.Esperar(500);
             }
         }
 

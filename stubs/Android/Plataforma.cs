@@ -206,8 +206,11 @@ public static class Plataforma
                 hilo = new System.Threading.Thread(Bucle) { IsBackground = true, Name = "main" };
                 hilo.Start();
             }
-            cola.Enqueue((a, generacion));
-            Monitor.PulseAll(cerrojo);
+            if (generacion == -1 || generacion == Generacion)
+            {
+                cola.Enqueue((a, generacion));
+                Monitor.PulseAll(cerrojo);
+            }
         }
     }
 
@@ -229,8 +232,8 @@ public static class Plataforma
             if (t.Gen == -1 || t.Gen == Generacion)
             {
                 Ejecutar(t.Accion);
+                Con(() => quieto = Environment.TickCount64);
             }
-            Con(() => quieto = Environment.TickCount64);
         }
     }
 

@@ -68,6 +68,7 @@ namespace NovaSmartPhone.Tests
             Assert.True(Plataforma.Terminada);
             Servidor = NovaWS.Servidor.Iniciar(puerto);
             Arrancar(null, 1);
+            Assert.True(Plataforma.EsperarA(() => Plataforma.Actual is NovaSmartPhone.Android.FormLogin));
             Tel.Tocar("btnIndependiente");
             Tel.Tocar("BtnDescarga");
             Tel.Boton("Aceptar");
