@@ -183,7 +183,7 @@ namespace NucleoNovaSmartPhone
                     _SelectedIndex = 0;
                 }
                 Datos = d;
-                Items = d.Pruebas.Select(p => new ItemPrueba { Id = p.Id, Nombre = p.Nombre, Enabled = p.Enabled, EnabledDemo = p.EnabledDemo || p.Enabled, TieneFamilia = p.TieneFamilia, Aleatorias = p.Aleatorias, Idiomas = p.Idiomas, Errores = p.Errores }).ToList();
+                Items = d.Pruebas.Select(p => new ItemPrueba { Id = p.Id, Nombre = p.Nombre, Enabled = p.Enabled, EnabledDemo = p.EnabledDemo || p.Enabled, TieneFamilia = p.TieneFamilia }).ToList();
                 if (!string.IsNullOrEmpty(d.Autoescuela))
                     Autoescuela = d.Autoescuela;
                 AcionNotificacion = OnLine ? (AcionesNotificacion)(d.Notificacion?.Accion ?? 0) : AcionesNotificacion.Continuar;

@@ -54,8 +54,7 @@ namespace NucleoNovaSmartPhone
         public string Nombre { get; internal set; }
         public bool Enabled { get; internal set; }
         public bool EnabledDemo { get; internal set; }
-        internal bool TieneFamilia, Aleatorias;
-        internal int Idiomas, Errores;
+        internal bool TieneFamilia;
     }
 
     public class ItemSeleccion
