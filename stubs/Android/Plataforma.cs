@@ -88,7 +88,7 @@ public static class Plataforma
     {
         if (EnHiloUi)
         {
-            Ejecutar(a);
+            a();
             return;
         }
         var hecho = new ManualResetEventSlim();
