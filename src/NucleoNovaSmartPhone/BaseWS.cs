@@ -1,6 +1,7 @@
 // Base de los cargadores: carga en segundo plano, evento DatosCargados y llamadas HTTP al servicio web.
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Net.Http;
 using System.Text;
 using System.Text.Json;
@@ -98,9 +99,11 @@ namespace NucleoNovaSmartPhone
             return JsonSerializer.Serialize(o, Opciones);
         }
 
-        internal static byte[] Bytes(string url)
+        internal static void GuardaDescarga(string url, string nombre)
         {
-            return Http.GetByteArrayAsync(url).GetAwaiter().GetResult();
+            byte[] datos = Http.GetByteArrayAsync(url).GetAwaiter().GetResult();
+            using Stream st = NucleoNova.NucleoStorage.WriteStream(nombre);
+            st.Write(datos, 0, datos.Length);
         }
     }
 

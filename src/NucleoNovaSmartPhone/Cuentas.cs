@@ -1,7 +1,6 @@
 // Idiomas de la prueba, acceso de autoescuela, cambio de contraseña y registro de licencia.
 using System;
 using System.Collections.Generic;
-using System.IO;
 using NucleoNovaSmartPhone.WS;
 
 namespace NucleoNovaSmartPhone
@@ -52,14 +51,9 @@ namespace NucleoNovaSmartPhone
             string ver = r.VerPerson ?? "";
             if (ver == Nucleo.VerPerson)
                 return;
-            INucleoStorage s = NucleoNova.NucleoStorage;
             if (ver != "")
                 foreach (string nombre in r.Imagenes ?? new List<string>())
-                {
-                    byte[] datos = Bytes(UrlServer + "/Foto.aspx?Persona=" + Esc(nombre));
-                    using Stream st = s.WriteStream(nombre);
-                    st.Write(datos, 0, datos.Length);
-                }
+                    GuardaDescarga(UrlServer + "/Foto.aspx?Persona=" + Esc(nombre), nombre);
             Nucleo.VerPerson = ver;
             ImagesPerson = true;
         }

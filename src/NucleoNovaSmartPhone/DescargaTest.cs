@@ -1,7 +1,6 @@
 // Descarga de los tests de colección de la prueba seleccionada (con sus fotos) para el modo offline.
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 using System.Threading.Tasks;
 
@@ -94,7 +93,7 @@ namespace NucleoNovaSmartPhone
             HashSet<Guid> fotos = new HashSet<Guid>();
             foreach (Guid id in tests)
             {
-                json = BaseWS.Llama("Test", "&tipo=" + (int)TipoSelector.Coleccion + "&idPrueba=" + prueba.Id + "&id=" + id);
+                json = Test.Pide(prueba.Id, TipoSelector.Coleccion, id);
                 s.Write(Test.Clave(id), json);
                 foreach (RPregunta p in BaseWS.Lee<RTest>(json).Preguntas)
                     if (p.Foto != Guid.Empty && !s.FileExists(Test.Foto(p.Foto)))
@@ -104,9 +103,7 @@ namespace NucleoNovaSmartPhone
             Maximum += fotos.Count;
             foreach (Guid f in fotos)
             {
-                byte[] datos = BaseWS.Bytes(BaseWS.UrlServer + "/Foto.aspx?Id=" + f);
-                using (Stream st = s.WriteStream(Test.Foto(f)))
-                    st.Write(datos, 0, datos.Length);
+                BaseWS.GuardaDescarga(BaseWS.UrlServer + "/Foto.aspx?Id=" + f, Test.Foto(f));
                 Avanza();
             }
             s.Write(KNombre, prueba.Nombre);

@@ -226,6 +226,11 @@ namespace NucleoNovaSmartPhone
             }
         }
 
+        internal static void EnviaPendiente(RPendiente p)
+        {
+            Llama("TestFinalizado", "&tipo=" + p.Tipo + "&idPrueba=" + p.IdPrueba + "&id=" + IdTexto(p.Id), p.Cuerpo);
+        }
+
         public void TestFinalizadosPendientes()
         {
             if (!OnLine)
@@ -238,7 +243,7 @@ namespace NucleoNovaSmartPhone
                     RPendiente p = l[0];
                     try
                     {
-                        Llama("TestFinalizado", "&tipo=" + p.Tipo + "&idPrueba=" + p.IdPrueba + "&id=" + IdTexto(p.Id), p.Cuerpo);
+                        EnviaPendiente(p);
                     }
                     catch (Exception ex) when (Comun.EsErrorComunicaciones(ex))
                     {

@@ -12,7 +12,6 @@ namespace NucleoNovaSmartPhone
         readonly NucleoNova Nucleo;
         readonly TipoSelector Tipo;
         Guid IdServidor;
-        EventHandler _ResultadoCompartirCargado;
 
         public Test(NucleoNova nucleo, TipoSelector tipo)
         {
@@ -37,11 +36,7 @@ namespace NucleoNovaSmartPhone
         public bool Aprobado => Acertadas >= PuntuacionAprobar;
         public string TextoResultado => Aprobado ? "APROBADO" : "SUSPENSO";
 
-        public event EventHandler ResultadoCompartirCargado
-        {
-            add { _ResultadoCompartirCargado += value; }
-            remove { _ResultadoCompartirCargado -= value; }
-        }
+        public event EventHandler ResultadoCompartirCargado;
 
         internal static string Clave(Guid id)
         {
@@ -53,11 +48,16 @@ namespace NucleoNovaSmartPhone
             return "foto_" + id.ToString("N");
         }
 
+        internal static string Pide(int idPrueba, TipoSelector tipo, Guid id)
+        {
+            return Llama("Test", "&tipo=" + (int)tipo + "&idPrueba=" + idPrueba + "&id=" + IdTexto(id));
+        }
+
         internal override void Carga()
         {
             string json;
             if (Nucleo.OnLine)
-                json = Llama("Test", "&tipo=" + (int)Tipo + "&idPrueba=" + (Nucleo.SelectedItem?.Id ?? 0) + "&id=" + IdTexto(Id));
+                json = Pide(Nucleo.SelectedItem?.Id ?? 0, Tipo, Id);
             else
             {
                 json = NucleoNova.NucleoStorage.Read(Clave(Id), "");
@@ -110,7 +110,7 @@ namespace NucleoNovaSmartPhone
             {
                 try
                 {
-                    Llama("TestFinalizado", "&tipo=" + p.Tipo + "&idPrueba=" + p.IdPrueba + "&id=" + IdTexto(p.Id), p.Cuerpo);
+                    NucleoNova.EnviaPendiente(p);
                 }
                 catch (Exception ex) when (Comun.EsErrorComunicaciones(ex))
                 {
@@ -130,13 +130,13 @@ namespace NucleoNovaSmartPhone
             Task.Run(() =>
             {
                 string t = "He " + (Aprobado ? "APROBADO" : "SUSPENDIDO") + " el test " + Nombre + " en Nova SmartPhone: " + Acertadas + " aciertos de " + nPreguntas;
-                _ResultadoCompartirCargado?.Invoke(t, EventArgs.Empty);
+                ResultadoCompartirCargado?.Invoke(t, EventArgs.Empty);
             });
         }
 
         public void LimpiaResultadoCompartirCargado()
         {
-            _ResultadoCompartirCargado = null;
+            ResultadoCompartirCargado = null;
         }
     }
 
