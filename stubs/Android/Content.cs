@@ -97,15 +97,15 @@ public class Intent : Java.Lang.Object, IParcelable
         return this;
     }
 
-    public int GetIntExtra(string name, int defaultValue) => extras.Valores.TryGetValue(name, out var v) && v is int i ? i : defaultValue;
+    public int GetIntExtra(string name, int defaultValue) => extras.Valor(name, defaultValue);
 
-    public bool GetBooleanExtra(string name, bool defaultValue) => extras.Valores.TryGetValue(name, out var v) && v is bool b ? b : defaultValue;
+    public bool GetBooleanExtra(string name, bool defaultValue) => extras.Valor(name, defaultValue);
 
     public string GetStringExtra(string name) => extras.GetString(name);
 
-    public string[] GetStringArrayExtra(string name) => extras.Valores.TryGetValue(name, out var v) ? v as string[] : null;
+    public string[] GetStringArrayExtra(string name) => extras.Valor<string[]>(name, null);
 
-    public IParcelable GetParcelableExtra(string name) => extras.Valores.TryGetValue(name, out var v) ? v as IParcelable : null;
+    public IParcelable GetParcelableExtra(string name) => extras.Valor<IParcelable>(name, null);
 
     public Intent SetData(Uri data)
     {

@@ -24,11 +24,13 @@ namespace Android.OS
 
         public bool ContainsKey(string key) => Valores.ContainsKey(key);
 
-        public int GetInt(string key) => Valores.TryGetValue(key, out var v) && v is int i ? i : 0;
+        internal T Valor<T>(string clave, T defecto) => Valores.TryGetValue(clave, out var v) && v is T t ? t : defecto;
 
-        public bool GetBoolean(string key) => Valores.TryGetValue(key, out var v) && v is bool b && b;
+        public int GetInt(string key) => Valor(key, 0);
 
-        public string GetString(string key) => Valores.TryGetValue(key, out var v) ? v as string : null;
+        public bool GetBoolean(string key) => Valor(key, false);
+
+        public string GetString(string key) => Valor<string>(key, null);
     }
 
     public class Build

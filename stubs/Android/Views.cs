@@ -190,12 +190,6 @@ public class View : Java.Lang.Object
 
     public virtual bool PerformClick()
     {
-        if (!Plataforma.EnHiloUi)
-        {
-            var r = false;
-            Plataforma.EnUi(() => r = PerformClick());
-            return r;
-        }
         Alternar();
         Click?.Invoke(this, EventArgs.Empty);
         return Click != null;

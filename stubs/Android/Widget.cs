@@ -30,7 +30,12 @@ public class TextView : View
     {
     }
 
-    public event EventHandler<EditorActionEventArgs> EditorAction;
+    // No soft keyboard here: its action key is never pressed.
+    public event EventHandler<EditorActionEventArgs> EditorAction
+    {
+        add { }
+        remove { }
+    }
 
     public string Text
     {
@@ -52,16 +57,6 @@ public class TextView : View
 
     public void SetSingleLine(bool singleLine)
     {
-    }
-
-    public virtual void OnEditorAction(ImeAction actionCode)
-    {
-        if (!Plataforma.EnHiloUi)
-        {
-            Plataforma.EnUi(() => OnEditorAction(actionCode));
-            return;
-        }
-        EditorAction?.Invoke(this, new EditorActionEventArgs(false, actionCode, null));
     }
 
     public enum BufferType
@@ -330,12 +325,6 @@ public abstract class AdapterView : ViewGroup
 
     public bool PerformItemClick(View view, int position, long id)
     {
-        if (!Plataforma.EnHiloUi)
-        {
-            var r = false;
-            Plataforma.EnUi(() => r = PerformItemClick(view, position, id));
-            return r;
-        }
         ItemClick?.Invoke(this, new ItemClickEventArgs(this, view, position, id));
         return ItemClick != null;
     }
