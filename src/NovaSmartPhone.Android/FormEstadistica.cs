@@ -40,7 +40,7 @@ namespace NovaSmartPhone.Android
                 url += "&BBDD=" + (((ResultadoLogin)FormMain.CurrentNucleoNova.mDatosLogin).BBDD);
             }
 
-            url = "http://estadisticas.example/Estadistica/SmartPhone.aspx?" + BaseWS.Parametros + "&idPrueba=" + FormMain.CurrentNucleoNova.SelectedItem.Id + url;
+            url = "https://estadisticas.example/Estadistica/SmartPhone.aspx?" + BaseWS.Parametros + "&idPrueba=" + FormMain.CurrentNucleoNova.SelectedItem.Id + url;
             WebView1.LoadUrl(url);
 
         }
@@ -50,7 +50,7 @@ namespace NovaSmartPhone.Android
         {
             if (e.Action != KeyEventActions.Down) return base.OnKeyDown(keyCode, e);
             if (keyCode != Keycode.Back) return base.OnKeyDown(keyCode, e);
-            if (WebView1.Url.StartsWith("http://estadisticas.example/Estadistica/SmartPhone.aspx")) return base.OnKeyDown(keyCode, e);
+            if (WebView1.Url.StartsWith("https://estadisticas.example/Estadistica/SmartPhone.aspx")) return base.OnKeyDown(keyCode, e);
  
                 CargaEstadistica();
 

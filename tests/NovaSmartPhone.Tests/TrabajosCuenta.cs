@@ -109,7 +109,7 @@ namespace NovaSmartPhone.Tests
             Arrancar(null, 1);
             Independiente();
             Tel.Tocar("btlEstadistica");
-            const string Base = @"^http://estadisticas\.example/Estadistica/SmartPhone\.aspx\?idDispositivo=\w+&so=Android&versionSO=[^&]+&fabricante=[^&]+&modelo=[^&]+&versionApp=[^&]+&idIdioma=1&idPrueba=1";
+            const string Base = @"^https://estadisticas\.example/Estadistica/SmartPhone\.aspx\?idDispositivo=\w+&so=Android&versionSO=[^&]+&fabricante=[^&]+&modelo=[^&]+&versionApp=[^&]+&idIdioma=1&idPrueba=1";
             Assert.Matches(Base + "$", Url());
             Tel.Atras();
             Tel.Atras();
