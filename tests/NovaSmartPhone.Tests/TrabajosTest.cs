@@ -5,6 +5,7 @@ using System.Threading;
 using Android.App;
 using Android.Views;
 using Android.Widget;
+using NovaTelefono;
 using Xunit;
 
 namespace NovaSmartPhone.Tests
@@ -67,6 +68,14 @@ namespace NovaSmartPhone.Tests
             Arrancar();
             Tel.Tocar("BtnColeccion");
             Contiene("\"Normas y seguridad\" gris");
+            int[] colores = new int[2];
+            Plataforma.EnUi(() =>
+            {
+                ListView lista = (ListView)Tel.Vista("ListView1");
+                colores[0] = ((TextView)lista.Adapter.GetView(0, null, lista).FindViewById(Telefono.IdDe("label1"))).CurrentTextColor;
+                colores[1] = ((TextView)lista.Adapter.GetView(0, lista.Adapter.GetView(1, null, lista), lista).FindViewById(Telefono.IdDe("label1"))).CurrentTextColor;
+            });
+            Assert.Equal(colores[0], colores[1]);
             Tel.Fila(null, 1);
             Assert.Equal("No puedes realizar esta acción, necesitas licencia", Plataforma.Dialogo?.Mensaje);
             Tel.Atras();

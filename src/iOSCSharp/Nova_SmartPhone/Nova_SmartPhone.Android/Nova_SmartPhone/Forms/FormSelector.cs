@@ -126,6 +126,10 @@ namespace NovaSmartPhone.Android
                 {
                     lblText.SetTextColor(global::Android.Graphics.Color.Gray);
                 }
+                else
+                {
+                    lblText.SetTextColor(global::Android.Graphics.Color.White);
+                }
 
                 return view;
             }
