@@ -51,6 +51,7 @@ namespace NovaSmartPhone.Android
 
         protected override void OnDestroy()
         {
+            AndroidEnvironment.UnhandledExceptionRaiser -= AndroidEnvironment_UnhandledExceptionRaiser;
             if (Bmps != null)
             {
                 foreach (Bitmap bmp in Bmps)
@@ -498,10 +499,11 @@ namespace NovaSmartPhone.Android
         }
         public static void LanzaEnOtroHilo(TimeSpan Retraso, bool EnUi, EventHandler mEventHandler)
         {
+            System.Threading.Timer Temporizador = null;
             if (EnUi)
-                new System.Threading.Timer(e => CurrentActivity.RunOnUiThread(() => mEventHandler(null, null)), null, Retraso, TimeSpan.Zero);
+                Temporizador = new System.Threading.Timer(e => { Temporizador?.Dispose(); CurrentActivity.RunOnUiThread(() => mEventHandler(null, null)); }, null, Retraso, TimeSpan.Zero);
             else
-                new System.Threading.Timer(e => mEventHandler(null, null), null, Retraso, TimeSpan.Zero);
+                Temporizador = new System.Threading.Timer(e => { Temporizador?.Dispose(); mEventHandler(null, null); }, null, Retraso, TimeSpan.Zero);
         }
 
     }

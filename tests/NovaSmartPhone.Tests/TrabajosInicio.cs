@@ -1,7 +1,9 @@
 // Trabajos 1-4, 20 y 21: arranque, cambio de prueba, idioma, compra, compartir/contacto/web y ayudas.
 using System;
+using System.Linq;
 using System.Net;
 using System.Net.Sockets;
+using System.Reflection;
 using Android.App;
 using NovaSmartPhone.Android;
 using NucleoNovaSmartPhone;
@@ -64,6 +66,8 @@ namespace NovaSmartPhone.Tests
             Contiene("== FormSeleccionIdioma ==");
             Tel.Atras();
             Assert.Equal("Permiso B", Texto("tituloMenu"));
+            Delegate suscritas = (Delegate)typeof(global::Android.Runtime.AndroidEnvironment).GetField("UnhandledExceptionRaiser", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
+            Assert.All(suscritas.GetInvocationList().Select(d => d.Target).OfType<NovaActivity>(), a => Assert.Contains(a, Plataforma.Pila));
         }
 
         [Fact]

@@ -36,6 +36,9 @@ namespace NovaSmartPhone.Tests
         {
             NuevoServidor(0, "*|2|Hay una versión nueva");
             Arrancar();
+            GC.Collect();
+            GC.WaitForPendingFinalizers();
+            GC.Collect();
             Assert.True(HayDialogo(6000));
             Assert.Equal("Permiso B", Texto("tituloMenu"));
             Assert.Equal("Hay una versión nueva", Plataforma.Dialogo.Mensaje);
