@@ -26,7 +26,7 @@ namespace NovaSmartPhone.Android
         {
             TextView TV = new TextView(NovaActivity.CurrentActivity);
             if (sHtml)
-                TV.SetText(mTexto, TextView.BufferType.Spannable);
+                TV.SetText(global::Android.Text.Html.FromHtml(mTexto), TextView.BufferType.Spannable);
             else
                 TV.Text = mTexto;
             LinearLayout.LayoutParams lp = new LinearLayout.LayoutParams(LinearLayout.LayoutParams.FillParent, LinearLayout.LayoutParams.WrapContent);
