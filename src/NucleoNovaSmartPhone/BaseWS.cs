@@ -47,7 +47,10 @@ namespace NucleoNovaSmartPhone
                     if (GeneraExcepcion)
                         throw;
                 }
-                _DatosCargados?.Invoke(this, EventArgs.Empty);
+                finally
+                {
+                    _DatosCargados?.Invoke(this, EventArgs.Empty);
+                }
             });
         }
 

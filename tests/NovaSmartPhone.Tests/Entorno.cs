@@ -51,11 +51,11 @@ namespace NovaSmartPhone.Tests
 
         public void Dispose() => Servidor.Detener();
 
-        protected static T Carga<T>(T b) where T : BaseWS
+        protected static T Carga<T>(T b, bool generaExcepcion = false) where T : BaseWS
         {
             using ManualResetEventSlim hecho = new ManualResetEventSlim();
             EventHandler h = (s, e) => hecho.Set();
-            b.GeneraExcepcion = false;
+            b.GeneraExcepcion = generaExcepcion;
             b.DatosCargados += h;
             b.CargaDatos();
             Assert.True(hecho.Wait(15000));

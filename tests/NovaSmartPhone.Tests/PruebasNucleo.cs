@@ -116,6 +116,8 @@ namespace NovaSmartPhone.Tests
             Assert.Equal(("", "Autoescuela Nova", 7, true, "1"), (bien.Warning, Nucleo.Autoescuela, Nucleo.mDatosLogin.AluId, bien.ImagesPerson, Nucleo.VerPerson));
             Assert.True(Storage.FileExists("fondo_autoescuela.png"));
             Assert.Equal("Las contraseñas no coinciden", Carga(new LoginCambiaContra(Nucleo) { Nueva = "abcd", Nueva2 = "abce" }).Warning);
+            Servidor.Detener();
+            Assert.True(Comun.EsErrorComunicaciones(Carga(new Login(Nucleo) { Autoescuela = "nova", Usuario = "alumno", Password = "x" }, true).LastEx));
         }
     }
 }
