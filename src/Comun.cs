@@ -59,15 +59,15 @@ namespace NovaSmartPhone.Android
             return Retorno;
         }
 
-        public static bool IntBetween(int Entrada, int Comparation, float PorcentajeDiferencia)
+        public static bool IntBetween(int Entrada, int Comparacion, float PorcentajeDiferencia)
         {
-            return IntBetween(Entrada, Comparation, ToInt(Entrada*PorcentajeDiferencia, 0));
+            return IntBetween(Entrada, Comparacion, ToInt(Entrada*PorcentajeDiferencia, 0));
         }
 
-        public static bool IntBetween(int Entrada, int Comparation, int Diferencia)
+        public static bool IntBetween(int Entrada, int Comparacion, int Diferencia)
         {
             bool bret = true;
-            if (Entrada < (Comparation - Diferencia) || Entrada > (Comparation + Diferencia))
+            if (Entrada < (Comparacion - Diferencia) || Entrada > (Comparacion + Diferencia))
             {
                 bret = false;
             }
@@ -183,7 +183,7 @@ namespace NovaSmartPhone.Android
             alertDialog.Show();
         }
 
-        public static void ShowInputPrompt(string Mesanje, string Titulo, EventHandler ShowInputPromptFinalizado)
+        public static void ShowInputPrompt(string Mensaje, string Titulo, EventHandler ShowInputPromptFinalizado)
         {
             AlertDialog alertDialog = new AlertDialog.Builder(NovaActivity.CurrentActivity).Create();
             alertDialog.SetCancelable(true);
@@ -202,7 +202,7 @@ namespace NovaSmartPhone.Android
             tv.SetTextColor(Color.Argb(255, 255, 255, 255));
             tv.SetTextSize(global::Android.Util.ComplexUnitType.Sp, 16);
             tv.SetPadding(10, 10, 10, 10);
-            tv.Text = Mesanje;
+            tv.Text = Mensaje;
             PromptView.AddView(tv);
             PromptView.AddView(input);
             alertDialog.SetView(PromptView);
@@ -270,13 +270,13 @@ namespace NovaSmartPhone.Android
 
         private static ProgressDialog dialogEspera = null;
         public static void ShowWait() { ShowWait("Cargando..."); }
-        public static void ShowWait(string Mensage)
+        public static void ShowWait(string Mensaje)
         {
             ShowWaitClose();
 
             dialogEspera = new ProgressDialog(NovaActivity.CurrentActivity);
             dialogEspera.SetCancelable(true);
-            dialogEspera.SetMessage(Mensage);
+            dialogEspera.SetMessage(Mensaje);
             dialogEspera.Show();
         }
 

@@ -76,15 +76,15 @@ namespace NovaSmartPhone.Android
 
         void listView_ItemClick(object sender, AdapterView.ItemClickEventArgs e)
         {
-            var listAdapter = this.listAdapter.GetItemAtPosition(e.Position);
+            var item = this.listAdapter.GetItemAtPosition(e.Position);
 
-            if (!listAdapter.Enabled)
+            if (!item.Enabled)
             {
                 Comun.ShowMessage("No puedes realizar esta acción, necesitas licencia");
                 return;
             }
 
-            LanzadorSelector(CurrentSelector, listAdapter.Id);
+            LanzadorSelector(CurrentSelector, item.Id);
         }
 
         public class CustomListAdapter : BaseAdapter

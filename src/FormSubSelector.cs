@@ -65,9 +65,9 @@ namespace NovaSmartPhone.Android
 
         void listView_ItemClick(object sender, AdapterView.ItemClickEventArgs e)
         {
-            var listAdapter = this.listAdapter.GetItemAtPosition(e.Position);
+            var item = this.listAdapter.GetItemAtPosition(e.Position);
 
-            LanzadorSelector(CurrentSelector, listAdapter.Id, SubLanzador: true);
+            LanzadorSelector(CurrentSelector, item.Id, SubLanzador: true);
         }
 
         public class CustomListAdapter : BaseAdapter

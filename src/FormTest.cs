@@ -40,7 +40,7 @@ namespace NovaSmartPhone.Android {
 
     private bool[] PreguntasVisitadas;
 
-    private int SegTracurridos = 0;
+    private int SegTranscurridos = 0;
 
     protected override void OnCreate(Bundle bundle) {
       Window.SetFlags(WindowManagerFlags.Fullscreen, WindowManagerFlags.Fullscreen);
@@ -132,7 +132,7 @@ namespace NovaSmartPhone.Android {
       StartActivityForResult(Frm, Resource.Layout.FormResumen);
     }
     private void BtnFinalizar_Click(object sender, EventArgs e) {
-      if (!CurrentTest.Finaliado) {
+      if (!CurrentTest.Finalizado) {
         Comun.ShowPregunta(String.Format(
           "Aún quedan {0} preguntas sin contestar.\n¿Seguro que deseas dar por finalizado el test?",
           CurrentTest.NoContestadas), "¿Finalizar test?",
@@ -249,7 +249,7 @@ namespace NovaSmartPhone.Android {
     }
     private void RellenaPregunta(NucleoNovaSmartPhone.Pregunta MyPregunta, int Posicion) {
 
-      // Очистка перед добавлчением
+      // Limpieza antes de añadir
       ImagenWeb LastImg = LinearLayoutPregunta.FindViewById(Resource.Id.imagePregunta) as ImagenWeb;
       if (LastImg != null) {
         LastImg.Reciclar();
@@ -299,7 +299,7 @@ namespace NovaSmartPhone.Android {
     private void Boton_Click(object sender, EventArgs e) {
       BotonRespuesta MyBoton = ((BotonRespuesta)sender);
 
-      if (MyBoton.Pregunta.Bloquedo || (MyBoton.Pregunta.Respondio == MyBoton.nRespuesta)) {
+      if (MyBoton.Pregunta.Bloqueado || (MyBoton.Pregunta.Respondio == MyBoton.nRespuesta)) {
         mDesplazadorScroll.ProximaPregunta();
       }
       else {
@@ -323,17 +323,17 @@ namespace NovaSmartPhone.Android {
 
 
     private void TimerReloj_Tick(object state) {
-      if (SegTracurridos == 0) {
+      if (SegTranscurridos == 0) {
         this.RunOnUiThread(() => {
           horizontalScrollViewPrincipal.SmoothScrollTo(mDesplazadorScroll.DesplazMed, 0);
         });
       }
 
-      SegTracurridos++;
-      int Mim = SegTracurridos / 60;
-      int Ses = SegTracurridos - (Mim * 60);
+      SegTranscurridos++;
+      int Min = SegTranscurridos / 60;
+      int Seg = SegTranscurridos - (Min * 60);
 
-      string MinSeg = Mim.ToString().PadLeft(2, '0') + ":" + Ses.ToString().PadLeft(2, '0');
+      string MinSeg = Min.ToString().PadLeft(2, '0') + ":" + Seg.ToString().PadLeft(2, '0');
 
       this.RunOnUiThread(() => {
         Tiempo.Text = MinSeg;

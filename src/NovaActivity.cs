@@ -214,14 +214,14 @@ namespace NovaSmartPhone.Android
 
 
 
-        protected void ColeccionCotroles(ViewGroup mViewGroup, ref List<global::Android.Views.View> Controles)
+        protected void ColeccionControles(ViewGroup mViewGroup, ref List<global::Android.Views.View> Controles)
         {
             for (int i = 0; i < mViewGroup.ChildCount; i++)
             {
                 global::Android.Views.View mView = mViewGroup.GetChildAt(i);
                 if (mView is ViewGroup)
                 {
-                    ColeccionCotroles((ViewGroup)mView, ref Controles);
+                    ColeccionControles((ViewGroup)mView, ref Controles);
                 }
                 Controles.Add(mView);
             }
@@ -285,7 +285,7 @@ namespace NovaSmartPhone.Android
                 return;
 
             List<global::Android.Views.View> Controles = new List<global::Android.Views.View>();
-            ColeccionCotroles(MainLayout, ref Controles);
+            ColeccionControles(MainLayout, ref Controles);
 
             ImagenPerson(MainLayout, Controles);
         }
@@ -295,9 +295,9 @@ namespace NovaSmartPhone.Android
                 return;
 
             ImagenPerson((global::Android.Views.View)MainLayout);
-            foreach (global::Android.Views.View Viw in Controles)
+            foreach (global::Android.Views.View mView in Controles)
             {
-                ImagenPerson(Viw);
+                ImagenPerson(mView);
             }
         }
         protected void ImagenPerson(global::Android.Views.View mView)
@@ -338,7 +338,7 @@ namespace NovaSmartPhone.Android
         protected void RedimensionLayout(ViewGroup MainLayout)
         {
             List<global::Android.Views.View> Controles = new List<global::Android.Views.View>();
-            ColeccionCotroles(MainLayout, ref Controles);
+            ColeccionControles(MainLayout, ref Controles);
 
             ImagenPerson(MainLayout, Controles);
 
@@ -457,8 +457,8 @@ namespace NovaSmartPhone.Android
         }
         public void restart(int delay)
         {
-            Intent newtent = new Intent(this, typeof(SplashActivity));
-            PendingIntent intent = PendingIntent.GetActivity(this, 0, newtent, 0);
+            Intent intentSplash = new Intent(this, typeof(SplashActivity));
+            PendingIntent intent = PendingIntent.GetActivity(this, 0, intentSplash, 0);
             AlarmManager manager = (AlarmManager)GetSystemService(AlarmService);
             manager.Set(AlarmType.ElapsedRealtime, global::Android.OS.SystemClock.ElapsedRealtime() + delay, intent);
             CierraAplicacion(null, null);

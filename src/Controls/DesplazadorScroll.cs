@@ -145,9 +145,9 @@ namespace NovaSmartPhone.Android.Controls
 		{
 		}
 
-		public override void Fling(int velocityY)
+		public override void Fling(int velocityX)
 		{
-			base.Fling(velocityY / 4);
+			base.Fling(velocityX / 4);
 		}
 
 		protected override void OnScrollChanged(int x, int y, int oldx, int oldy)

@@ -28,7 +28,7 @@ namespace NucleoNovaSmartPhone
         public string TiempoEmpleado { get; set; } = "00:00";
         public int nPreguntas => Preguntas.Count;
         public int NoContestadas => Preguntas.Count(p => p.Respondio == 0);
-        public bool Finaliado => NoContestadas == 0;
+        public bool Finalizado => NoContestadas == 0;
         public bool AlgoContestado => Preguntas.Any(p => p.Respondio > 0);
         public int Acertadas => Preguntas.Count(p => p.Respondio > 0 && p.Respondio == p.Correcta);
         public int Falladas => Preguntas.Count(p => p.Respondio > 0 && p.Respondio != p.Correcta);
@@ -161,7 +161,7 @@ namespace NucleoNovaSmartPhone
         public string UrlImagen => BaseWS.UrlServer + "/Foto.aspx?Id=" + Foto;
         public string UrlImagenZoom => UrlImagen + "&Zoom=1";
 
-        public bool Bloquedo => Test.ModoTest switch
+        public bool Bloqueado => Test.ModoTest switch
         {
             ModoTest.Ayuda => Respondio > 0,
             ModoTest.Examen => false,

@@ -39,16 +39,16 @@ namespace NovaSmartPhone.Tests
             Pregunta bien = t.Preguntas[0], mal = t.Preguntas[1], libre = t.Preguntas[2];
             bien.Respondio = 1;
             mal.Respondio = 1;
-            Assert.Equal((1, 1, 1, false, true, false, "SUSPENSO"), (t.Acertadas, t.Falladas, t.NoContestadas, t.Finaliado, t.AlgoContestado, t.Aprobado, t.TextoResultado));
+            Assert.Equal((1, 1, 1, false, true, false, "SUSPENSO"), (t.Acertadas, t.Falladas, t.NoContestadas, t.Finalizado, t.AlgoContestado, t.Aprobado, t.TextoResultado));
             Assert.Equal(new[] { EstadoBoton.OK, EstadoBoton.Normal }, new[] { bien.Estado(1), bien.Estado(2) });
             Assert.Equal(new[] { EstadoBoton.NOK, EstadoBoton.Select, EstadoBoton.Normal }, new[] { mal.Estado(1), mal.Estado(2), mal.Estado(3) });
-            Assert.Equal((EstadoBoton.Normal, true, false), (libre.Estado(2), mal.Bloquedo, libre.Bloquedo));
+            Assert.Equal((EstadoBoton.Normal, true, false), (libre.Estado(2), mal.Bloqueado, libre.Bloqueado));
             t.ModoTest = ModoTest.Examen;
-            Assert.Equal((EstadoBoton.Seleccionado, EstadoBoton.Normal, false), (mal.Estado(1), mal.Estado(2), mal.Bloquedo));
+            Assert.Equal((EstadoBoton.Seleccionado, EstadoBoton.Normal, false), (mal.Estado(1), mal.Estado(2), mal.Bloqueado));
             t.ModoTest = ModoTest.Repaso;
-            Assert.Equal((EstadoBoton.Select, true), (libre.Estado(2), libre.Bloquedo));
+            Assert.Equal((EstadoBoton.Select, true), (libre.Estado(2), libre.Bloqueado));
             libre.Respondio = 2;
-            Assert.Equal((2, true, "APROBADO", 2), (t.Acertadas, t.Finaliado, t.TextoResultado, t.PuntuacionConseguida));
+            Assert.Equal((2, true, "APROBADO", 2), (t.Acertadas, t.Finalizado, t.TextoResultado, t.PuntuacionConseguida));
         }
 
         [Fact]
