@@ -170,7 +170,7 @@ namespace NovaSmartPhone.Android
             if (esHtml)
             {
                 global::Android.Widget.TextView tv = new TextView(NovaActivity.CurrentActivity);
-                tv.SetTextColor(Color.Argb(255, 255, 255, 255));
+                tv.SetTextColor(Color.White);
                 tv.SetTextSize(global::Android.Util.ComplexUnitType.Sp, 16);
                 tv.SetPadding(10, 10, 10, 10);
                 tv.SetText(global::Android.Text.Html.FromHtml(Mensaje), global::Android.Widget.TextView.BufferType.Spannable);
@@ -199,7 +199,7 @@ namespace NovaSmartPhone.Android
             input.SetPadding(10, 10, 10, 10);
 
             TextView tv = new TextView(NovaActivity.CurrentActivity);
-            tv.SetTextColor(Color.Argb(255, 255, 255, 255));
+            tv.SetTextColor(Color.White);
             tv.SetTextSize(global::Android.Util.ComplexUnitType.Sp, 16);
             tv.SetPadding(10, 10, 10, 10);
             tv.Text = Mensaje;
@@ -220,8 +220,8 @@ namespace NovaSmartPhone.Android
         }
 
    
-        public static void ShowPregunta(string Mensaje, string Titulo, EventHandler RespuestaPositiva) { ShowPregunta(Mensaje, Titulo, RespuestaPositiva, null, (object)null, false); }
-        public static void ShowPregunta(string Mensaje, string Titulo, EventHandler RespuestaPositiva, EventHandler RespuestaNegativa) { ShowPregunta(Mensaje, Titulo, RespuestaPositiva, RespuestaNegativa, (object)null, true); }
+        public static void ShowPregunta(string Mensaje, string Titulo, EventHandler RespuestaPositiva) { ShowPregunta(Mensaje, Titulo, RespuestaPositiva, null, null, false); }
+        public static void ShowPregunta(string Mensaje, string Titulo, EventHandler RespuestaPositiva, EventHandler RespuestaNegativa) { ShowPregunta(Mensaje, Titulo, RespuestaPositiva, RespuestaNegativa, null, true); }
         public static void ShowPregunta(string Mensaje, string Titulo, EventHandler RespuestaPositiva, EventHandler RespuestaNegativa, object Sender) { ShowPregunta(Mensaje, Titulo, RespuestaPositiva, RespuestaNegativa, Sender, true); }
         public static void ShowPregunta(string Mensaje, string Titulo, EventHandler RespuestaPositiva, EventHandler RespuestaNegativa, object Sender, bool DosBotones)
         {

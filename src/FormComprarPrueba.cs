@@ -84,7 +84,7 @@ namespace NovaSmartPhone.Android
             public override View GetView(int position, View convertView, ViewGroup parent)
             {
                 ItemPrueba item = items[position];
-                View view = context.LayoutInflater.Inflate(Resource.Layout.SelectorList, parent, false) as LinearLayout; ;
+                View view = context.LayoutInflater.Inflate(Resource.Layout.SelectorList, parent, false);
 
                 TextView textViewNombre = view.FindViewById<TextView>(Resource.Id.textViewNombre);
                 TextView textViewResultado = view.FindViewById<TextView>(Resource.Id.textViewResultado);

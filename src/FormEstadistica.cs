@@ -35,9 +35,9 @@ namespace NovaSmartPhone.Android
          
             if (FormMain.CurrentNucleoNova.mDatosLogin != null)
             {
-                url += "&AluId=" + (((ResultadoLogin)FormMain.CurrentNucleoNova.mDatosLogin).AluId);
-                url += "&AluNovaId=" + (((ResultadoLogin)FormMain.CurrentNucleoNova.mDatosLogin).AluNovaId);
-                url += "&BBDD=" + (((ResultadoLogin)FormMain.CurrentNucleoNova.mDatosLogin).BBDD);
+                url += "&AluId=" + FormMain.CurrentNucleoNova.mDatosLogin.AluId;
+                url += "&AluNovaId=" + FormMain.CurrentNucleoNova.mDatosLogin.AluNovaId;
+                url += "&BBDD=" + FormMain.CurrentNucleoNova.mDatosLogin.BBDD;
             }
 
             url = "https://estadisticas.example/Estadistica/SmartPhone.aspx?" + BaseWS.Parametros + "&idPrueba=" + FormMain.CurrentNucleoNova.SelectedItem.Id + url;

@@ -53,7 +53,6 @@ namespace NovaSmartPhone.Android
 
         void listView_ItemClick(object sender, AdapterView.ItemClickEventArgs e)
         {
-            var listAdapter = this.listAdapter.GetItemAtPosition(e.Position);
             FormMain.CurrentNucleoNova.idIdioma = NucleoIdiomas.Resultado[e.Position].idIdioma;
 
             NucleoIdiomas = null;

@@ -44,10 +44,7 @@ namespace NovaSmartPhone.Android
         {
             ImagenCargada = true;
 
-            byte[] bytes;
-            bytes = (byte[])sender;
-
-            Bitmap bm = Comun.decodeImage(bytes);
+            Bitmap bm = Comun.decodeImage((byte[])sender);
             NovaActivity.CurrentActivity.RunOnUiThread(() =>
             {
                 SetImageBitmap(bm);

@@ -187,8 +187,6 @@ namespace NovaSmartPhone.Android
         {
             if (CargadosValoresPantalla)
                 return;
-            var cnf = new Configuration();
-            cnf.FontScale = 1;
             float fontScale = Resources.Configuration.FontScale;
             CargadosValoresPantalla = true;
             Display display = WindowManager.DefaultDisplay;
@@ -202,13 +200,13 @@ namespace NovaSmartPhone.Android
 
             if (size.Y > size.X)
             {
-                _ScreenModificadorV = (ScreenHeight / 800f) * (240f / (float)DensityDpi);
-                _ScreenModificadorH = (ScreenWidth / 480f) * (240f / (float)DensityDpi);
+                _ScreenModificadorV = (ScreenHeight / 800f) * (240f / DensityDpi);
+                _ScreenModificadorH = (ScreenWidth / 480f) * (240f / DensityDpi);
             }
             else
             {
-                _ScreenModificadorV = (ScreenHeight / 480f) * (240f / (float)DensityDpi);
-                _ScreenModificadorH = (ScreenWidth / 800f) * (240f / (float)DensityDpi);
+                _ScreenModificadorV = (ScreenHeight / 480f) * (240f / DensityDpi);
+                _ScreenModificadorH = (ScreenWidth / 800f) * (240f / DensityDpi);
             }
         }
 
@@ -249,8 +247,7 @@ namespace NovaSmartPhone.Android
 
         public float PxToRl(float Entrada)
         {
-            float f = PxToSp(Entrada);
-            return SpToRl(f);
+            return SpToRl(PxToSp(Entrada));
         }
         public int PxToRl(int Entrada)
         {
@@ -259,8 +256,7 @@ namespace NovaSmartPhone.Android
 
         public float PxToRlH(float Entrada)
         {
-            float f = PxToSp(Entrada);
-            return SpToRlH(f);
+            return SpToRlH(PxToSp(Entrada));
         }
         public int PxToRlH(int Entrada)
         {
@@ -271,8 +267,7 @@ namespace NovaSmartPhone.Android
 
         public float PxToSp(float Entrada)
         {
-            float Salida = TypedValue.ApplyDimension(ComplexUnitType.Dip, Entrada, Resources.DisplayMetrics) * (Resources.DisplayMetrics.ScaledDensity / Resources.DisplayMetrics.Density);
-            return Salida;
+            return TypedValue.ApplyDimension(ComplexUnitType.Dip, Entrada, Resources.DisplayMetrics) * (Resources.DisplayMetrics.ScaledDensity / Resources.DisplayMetrics.Density);
         }
         public int PxToSp(int Entrada)
         {
