@@ -1,4 +1,4 @@
-// Trabajos 11-14 y 18: ayudas de la pregunta, zoom de la foto, test de errores, repaso y tamaños.
+// Trabajos: ayudas de la pregunta, zoom de la foto, test de errores, repaso y tamaños.
 using System.Linq;
 using System.Net.Http;
 using System.Threading.Tasks;

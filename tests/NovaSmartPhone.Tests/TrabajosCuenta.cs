@@ -1,4 +1,4 @@
-// Trabajos 15-17, 19 y 22: registro de licencia, online/offline, descarga, estadísticas y acceso de autoescuela.
+// Trabajos: registro de licencia, online/offline, descarga, estadísticas y acceso de autoescuela.
 using System;
 using Android.App;
 using Android.Webkit;

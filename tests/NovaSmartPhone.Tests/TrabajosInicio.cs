@@ -1,4 +1,4 @@
-// Trabajos 1-4, 20 y 21: arranque, cambio de prueba, idioma, compra, compartir/contacto/web y ayudas.
+// Trabajos: arranque, cambio de prueba, idioma, compra, compartir/contacto/web y ayudas.
 using System;
 using System.Linq;
 using System.Net;

@@ -1,4 +1,4 @@
-// Trabajos 23-26: enlaces nova://, aviso del servidor, arranque sin servidor e informe de fallos.
+// Trabajos: enlaces nova://, aviso del servidor, arranque sin servidor e informe de fallos.
 using System;
 using System.Linq;
 using Android.App;

@@ -1,4 +1,4 @@
-// Trabajos 5-10: tests aleatorio y de colección, contestar, finalizar, resumen y resultado.
+// Trabajos: tests aleatorio y de colección, contestar, finalizar, resumen y resultado.
 using System.Linq;
 using System.Text.RegularExpressions;
 using System.Threading;
