@@ -112,7 +112,7 @@ namespace NovaSmartPhone.Android {
 
     protected override void OnResume() {
       base.OnResume();
-      if (CurrentTest.Preguntas.Count > 0) {
+      if (CurrentTest.Preguntas.Count > 0 && CurrentTest.ModoTest != ModoTest.Repaso) {
         TimerReloj.Change(TimeSpan.FromSeconds(1), TimeSpan.FromSeconds(1));
       }
     }
@@ -148,7 +148,7 @@ namespace NovaSmartPhone.Android {
         if (CurrentTest.ModoTest != ModoTest.Repaso) {
           CurrentTest.TiempoEmpleado = Tiempo.Text;
           CurrentTest.ModoTest = ModoTest.Repaso;
-          TimerReloj.Change(0, 0);
+          TimerReloj.Change(Timeout.Infinite, Timeout.Infinite);
           CurrentTest.TestFinalizado(PreguntasVisitadas);
         }
 
@@ -174,7 +174,7 @@ namespace NovaSmartPhone.Android {
     }
     protected override void OnPause() {
       base.OnPause();
-      TimerReloj.Change(0, 0);
+      TimerReloj.Change(Timeout.Infinite, Timeout.Infinite);
     }
 
     protected override void OnActivityResult(int requestCode, Result resultCode, Intent data) {

@@ -182,8 +182,12 @@ namespace NovaSmartPhone.Tests
             }
             Tocar(2);
             Tel.Tocar("BtnFinalizar");
+            string tiempo = Texto("TextView02");
             Tel.Tocar("btnRepasar");
             Assert.Equal("smoothbutton smoothbutton_ok smoothbutton", Botones());
+            Assert.Equal(tiempo, Texto("TextViewTiempo"));
+            Thread.Sleep(1200);
+            Assert.Equal(tiempo, Texto("TextViewTiempo"));
             Deslizar(-150, 2);
             Assert.Equal("smoothbutton_no_se smoothbutton_se_select smoothbutton", Botones());
             Tocar(3);
