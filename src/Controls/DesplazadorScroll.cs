@@ -45,6 +45,7 @@ namespace NovaSmartPhone.Android.Controls
 		//Pasa a la siguiente pregunta con un desplazamiento suave de 3 cuartos de pantalla
 		public void ProximaPregunta()
 		{
+			horizontalScrollViewPrincipal.ScrollChanged -= horizontalScrollViewPrincipal_ScrollChanged;
 			horizontalScrollViewPrincipal.ScrollChanged += horizontalScrollViewPrincipal_ScrollChanged;
 
 			horizontalScrollViewPrincipal.ScrollTo(DesplazMed + DesplazMax / 4, 0);
@@ -75,11 +76,13 @@ namespace NovaSmartPhone.Android.Controls
 				if (horizontalScrollViewPrincipal.ScrollX - InicialX > DesplazCambioPanorama)
 				{
 					desplaz = DesplazMax;
+					horizontalScrollViewPrincipal.ScrollChanged -= horizontalScrollViewPrincipal_ScrollChanged;
 					horizontalScrollViewPrincipal.ScrollChanged += horizontalScrollViewPrincipal_ScrollChanged;
 				}
 				else if (horizontalScrollViewPrincipal.ScrollX - InicialX < -DesplazCambioPanorama)
 				{
 					desplaz = DesplazMin;
+					horizontalScrollViewPrincipal.ScrollChanged -= horizontalScrollViewPrincipal_ScrollChanged;
 					horizontalScrollViewPrincipal.ScrollChanged += horizontalScrollViewPrincipal_ScrollChanged;
 				}
 				horizontalScrollViewPrincipal.SmoothScrollTo(desplaz, 0);

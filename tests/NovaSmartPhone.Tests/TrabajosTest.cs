@@ -126,6 +126,10 @@ namespace NovaSmartPhone.Tests
             Assert.Equal("smoothbutton smoothbutton smoothbutton_se", Botones());
             Tocar(3);
             EnPregunta(2);
+            Tocar(1);
+            View a = Tel.Vista("BotonRespuesta#1");
+            Plataforma.EnUi(() => { a.PerformClick(); a.PerformClick(); });
+            EnPregunta(3);
         }
 
         [Fact]
