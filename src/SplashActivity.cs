@@ -22,18 +22,19 @@ namespace NovaSmartPhone.Android {
     protected override void OnCreate(Bundle bundle) {
       NucleoNovaSmartPhone.BaseWS.ReiniciaBase();
 
+      AndroidEnvironment.UnhandledExceptionRaiser -= AndroidEnvironment_UnhandledExceptionRaiser;
       AndroidEnvironment.UnhandledExceptionRaiser += AndroidEnvironment_UnhandledExceptionRaiser;
       base.OnCreate(bundle);
       StartActivity(typeof(FormMain));
       DataArranque = this.Intent.Data;
     }
-    public void AndroidEnvironment_UnhandledExceptionRaiser(object sender, RaiseThrowableEventArgs e) {
+    public static void AndroidEnvironment_UnhandledExceptionRaiser(object sender, RaiseThrowableEventArgs e) {
 
       LogExcepcion(e.Exception);
 
       FormMain.CurrentNucleoNova.LogErrores(e.Exception);
     }
-    private void LogExcepcion(Exception e) {
+    private static void LogExcepcion(Exception e) {
         Log.Error("NovaSmartPhone", "Message: " + e.Message);
         Log.Error("NovaSmartPhone", "Source: " + e.Source);
         Log.Error("NovaSmartPhone", "StackTrace: " + e.StackTrace);

@@ -86,11 +86,13 @@ namespace NovaSmartPhone.Tests
         [Fact]
         public void FalloEnLaInterfazSeEnviaAlServidor()
         {
-            Arrancar("nova://CAMION");
+            Arrancar();
+            Tel.Arrancar("nova://CAMION");
             Tel.Tocar("buttonTestAyuda");
             Assert.True(Plataforma.EsperarA(() => Servidor.ErroresRegistrados.Contains("No puedes realizar esta acción, necesitas licencia"), 5000));
             Contiene("(aplicación cerrada)");
             Assert.True(Plataforma.Terminada);
+            Assert.False(Plataforma.EsperarA(() => Servidor.ErroresRegistrados.Count > 1, 1000));
         }
     }
 }
