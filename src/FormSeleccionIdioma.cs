@@ -59,6 +59,15 @@ namespace NovaSmartPhone.Android
             Finish();
         }
 
+        protected override void OnDestroy()
+        {
+            if (NucleoIdiomas != null)
+            {
+                NucleoIdiomas.DatosCargados -= DatosCargados;
+            }
+            base.OnDestroy();
+        }
+
         public class CustomListAdapter : BaseAdapter
         {
             public List<ContenedorSelectorIdioma> items;

@@ -67,7 +67,8 @@ namespace NovaSmartPhone.Tests
             Tel.Atras();
             Assert.Equal("Permiso B", Texto("tituloMenu"));
             Delegate suscritas = (Delegate)typeof(global::Android.Runtime.AndroidEnvironment).GetField("UnhandledExceptionRaiser", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
-            Assert.All(suscritas.GetInvocationList().Select(d => d.Target).OfType<NovaActivity>(), a => Assert.Contains(a, Plataforma.Pila));
+            Delegate idiomas = (Delegate)typeof(BaseWS).GetField("_DatosCargados", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(typeof(FormSeleccionIdioma).GetField("NucleoIdiomas", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null));
+            Assert.All(suscritas.GetInvocationList().Concat(idiomas?.GetInvocationList() ?? new Delegate[0]).Select(d => d.Target).OfType<NovaActivity>(), a => Assert.Contains(a, Plataforma.Pila));
         }
 
         [Fact]
