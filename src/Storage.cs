@@ -63,12 +63,18 @@ namespace NovaSmartPhone.Android
         public Stream WriteStream(string Fichero)
         {
             DeleteFile(Fichero);
-            return new IsolatedStorageFileStream(Fichero, FileMode.Create, IsolatedStorageFile.GetUserStoreForApplication());
+            using (var store = IsolatedStorageFile.GetUserStoreForApplication())
+            {
+                return new IsolatedStorageFileStream(Fichero, FileMode.Create, store);
+            }
         }
 
         public Stream ReadStream(string Fichero)
         {
-            return new IsolatedStorageFileStream(Fichero, FileMode.Open, IsolatedStorageFile.GetUserStoreForApplication());
+            using (var store = IsolatedStorageFile.GetUserStoreForApplication())
+            {
+                return new IsolatedStorageFileStream(Fichero, FileMode.Open, store);
+            }
         }
 
         public bool FileExists(string Fichero)
