@@ -13,6 +13,7 @@ using Android.Views.InputMethods;
 using Android.Views;
 using Android.Widget;
 using Android.Content.PM;
+using System.Runtime.CompilerServices;
 
 namespace NovaSmartPhone.Android
 {
@@ -270,6 +271,7 @@ namespace NovaSmartPhone.Android
 
         private static ProgressDialog dialogEspera = null;
         public static void ShowWait() { ShowWait("Cargando..."); }
+        [MethodImpl(MethodImplOptions.Synchronized)]
         public static void ShowWait(string Mensaje)
         {
             ShowWaitClose();
@@ -280,6 +282,7 @@ namespace NovaSmartPhone.Android
             dialogEspera.Show();
         }
 
+        [MethodImpl(MethodImplOptions.Synchronized)]
         public static void ShowWaitClose()
         {
             if (dialogEspera != null)
@@ -413,7 +416,7 @@ namespace NovaSmartPhone.Android
                     {
                         inputManager.HideSoftInputFromWindow(input.WindowToken, global::Android.Views.InputMethods.HideSoftInputFlags.None);
                     }
-                    else
+                    else if (activity.CurrentFocus != null)
                     {
                         inputManager.HideSoftInputFromWindow(activity.CurrentFocus.WindowToken, global::Android.Views.InputMethods.HideSoftInputFlags.None);
                     }
