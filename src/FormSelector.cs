@@ -55,6 +55,12 @@ namespace NovaSmartPhone.Android
             (FindViewById(Resource.Id.label2) as TextView).Text = CurrentSelector.TituloSeleccion;
         }
 
+        protected override void OnDestroy()
+        {
+            CurrentSelector.DatosCargados -= DatosCargados;
+            base.OnDestroy();
+        }
+
         void DatosCargados(object sender, EventArgs e)
         {
             RunOnUiThread(() => { this.UiThreadDatosCargados(); });

@@ -118,6 +118,7 @@ namespace NovaSmartPhone.Android {
     }
 
     protected override void OnDestroy() {
+      CurrentTest.DatosCargados -= DatosCargados;
       base.OnDestroy();
     }
 

@@ -3,7 +3,6 @@ using System;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
-using System.Reflection;
 using Android.App;
 using NovaSmartPhone.Android;
 using NucleoNovaSmartPhone;
@@ -66,9 +65,7 @@ namespace NovaSmartPhone.Tests
             Contiene("== FormSeleccionIdioma ==");
             Tel.Atras();
             Assert.Equal("Permiso B", Texto("tituloMenu"));
-            Delegate suscritas = (Delegate)typeof(global::Android.Runtime.AndroidEnvironment).GetField("UnhandledExceptionRaiser", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
-            Delegate idiomas = (Delegate)typeof(BaseWS).GetField("_DatosCargados", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(typeof(FormSeleccionIdioma).GetField("NucleoIdiomas", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null));
-            Assert.All(suscritas.GetInvocationList().Concat(idiomas?.GetInvocationList() ?? new Delegate[0]).Select(d => d.Target).OfType<NovaActivity>(), a => Assert.Contains(a, Plataforma.Pila));
+            SinPantallasRetenidas();
         }
 
         [Fact]

@@ -158,6 +158,7 @@ namespace NovaSmartPhone.Tests
             Contiene("\"3\" fondo=PreguntaNormalFondo", p);
             Tel.Atras();
             Assert.True(Plataforma.EsperarA(() => Texto("nErrores") == "1"));
+            SinPantallasRetenidas();
         }
 
         [Fact]
