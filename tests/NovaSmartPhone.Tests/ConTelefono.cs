@@ -1,5 +1,6 @@
 // Base de las pruebas de los trabajos: un teléfono nuevo con la app arrancada desde SplashActivity y NovaWS en proceso.
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
 using Android.App;
@@ -19,7 +20,10 @@ namespace NovaSmartPhone.Tests
         {
             Plataforma.Reiniciar();
             BaseWS.UrlServer = Servidor.Url;
+            Anteriores = Retenidas();
         }
+
+        readonly IEnumerable<Activity> Anteriores;
 
         protected string Arrancar(string datos = null, params int[] licencias)
         {
@@ -40,16 +44,19 @@ namespace NovaSmartPhone.Tests
 
         protected void Contiene(string esperado, string pantalla = null) => Assert.Contains(esperado, pantalla ?? Pantalla);
 
-        // Ni los cargadores estáticos de las pantallas ni el UnhandledExceptionRaiser guardan un manejador de una pantalla cerrada.
-        protected static void SinPantallasRetenidas()
+        // Pantallas que los cargadores estáticos de las pantallas o el UnhandledExceptionRaiser guardan en sus manejadores.
+        static IEnumerable<Activity> Retenidas()
         {
             const BindingFlags estatico = BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Static;
             FieldInfo cargados = typeof(BaseWS).GetField("_DatosCargados", BindingFlags.NonPublic | BindingFlags.Instance);
             var manejadores = typeof(NovaSmartPhone.Android.FormMain).Assembly.GetTypes().Where(t => !t.ContainsGenericParameters).SelectMany(t => t.GetFields(estatico))
                 .Where(f => typeof(BaseWS).IsAssignableFrom(f.FieldType)).Select(f => f.GetValue(null)).Where(o => o != null).Select(o => (Delegate)cargados.GetValue(o))
                 .Append((Delegate)typeof(global::Android.Runtime.AndroidEnvironment).GetField("UnhandledExceptionRaiser", estatico).GetValue(null));
-            Assert.All(manejadores.Where(d => d != null).SelectMany(d => d.GetInvocationList()).Select(d => d.Target).OfType<Activity>(), a => Assert.Contains(a, Plataforma.Pila));
+            return manejadores.Where(d => d != null).SelectMany(d => d.GetInvocationList()).Select(d => d.Target).OfType<Activity>().ToList();
         }
+
+        // Ninguna pantalla cerrada en esta prueba sigue retenida (las de pruebas anteriores quedan de un arranque terminado).
+        protected void SinPantallasRetenidas() => Assert.All(Retenidas().Except(Anteriores), a => Assert.Contains(a, Plataforma.Pila));
 
         public void Dispose()
         {
